@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Ink;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Silverlight_RIA_Entity.Web;
