@@ -53,8 +53,8 @@ namespace Silverlight_RIA_Entity
             {
                 anApp = (SqlAppointments)en;
                 myApp = new Appointment();
-                // Values read from the server are converted to local time; the save handlers write
-                // the control's times back without converting them.
+                // The server keeps times in UTC: values read from it are converted to local time, and
+                // the save handlers convert the control's times back to UTC.
                 myApp.Start = anApp.Start.ToLocalTime();
                 myApp.End = anApp.End.ToLocalTime();
                 myApp.Subject = anApp.Subject;
@@ -107,8 +107,8 @@ namespace Silverlight_RIA_Entity
 
             // create an appointment(SQL entity) to be saved in the database
             SqlAppointments newApp = new SqlAppointments();
-            newApp.Start = anApp.Start;
-            newApp.End = anApp.End;
+            newApp.Start = anApp.Start.ToUniversalTime();
+            newApp.End = anApp.End.ToUniversalTime();
             newApp.Subject = anApp.Subject;
             newApp.Body = anApp.Body;
             newApp.IsAllDayEvent = anApp.IsAllDayEvent;
@@ -171,16 +171,16 @@ namespace Silverlight_RIA_Entity
                 SqlAppointments editedApp = sc.SqlAppointments.Single(x => x.UniqueId == new Guid(editedAppt.UniqueId));
 
                 // initialize it with the values of the edited appointment
-                editedApp.Start = editedAppt.Start;
-                editedApp.End = editedAppt.End;
+                editedApp.Start = editedAppt.Start.ToUniversalTime();
+                editedApp.End = editedAppt.End.ToUniversalTime();
                 editedApp.Subject = editedAppt.Subject;
                 editedApp.Body = editedAppt.Body;
                 editedApp.Location = editedAppt.Location;
                 editedApp.IsAllDayEvent = editedAppt.IsAllDayEvent;
                 editedApp.Url = editedAppt.Url;
 
-                // Clearing a rule leaves the previous pattern in the database, because the pattern
-                // is written only when a rule is present.
+                // A cleared rule clears the stored pattern; a present one is written below.
+                editedApp.RecurrencePattern = null;
                 if (editedAppt.RecurrenceRule != null)
                 {
                     editedApp.RecurrencePattern = RecurrencePatternHelper.RecurrencePatternToString(editedAppt.RecurrenceRule.Pattern);
@@ -197,8 +197,8 @@ namespace Silverlight_RIA_Entity
                 // initialize master with the values of the edited appointment;
                 // even though only the exceptions will be saved, this will set
                 // the master to be recurring or not
-                masterApp.Start = masterAppt.Start;
-                masterApp.End = masterAppt.End;
+                masterApp.Start = masterAppt.Start.ToUniversalTime();
+                masterApp.End = masterAppt.End.ToUniversalTime();
                 masterApp.Subject = masterAppt.Subject;
                 masterApp.Body = masterAppt.Body;
                 masterApp.Location = masterAppt.Location;
@@ -211,21 +211,17 @@ namespace Silverlight_RIA_Entity
                 }
 
                 // determine whether we need to save the exception(s)
-                // always save exceptions for a move, resize or change (replaced occurrance)
+                // always save exceptions for a move, resize or change (replaced occurrance) and for
+                // a delete (deleted occurrence)
                 switch (e.ExceptionAction)
                 {
                     case ExceptionAction.Move:
                     case ExceptionAction.Resize:
-                    case ExceptionAction.Change:                        
+                    case ExceptionAction.Change:
+                    case ExceptionAction.Delete:
                         // The whole current exception list is written again, not just the changed
                         // occurrence.
                         masterApp.ExceptionAppointments = ExceptionHelper.MakeExceptionsString(masterAppt.RecurrenceRule.Exceptions.ToList());
-                        break;
-
-                    case ExceptionAction.Delete:
-                        // A delete action clears every stored exception for the series, not just
-                        // the deleted one.
-                        masterApp.ExceptionAppointments = "";
                         break;
                 }
             }
