@@ -4,13 +4,18 @@
 # ./run.sh test          builds, starts PostgreSQL and the site, runs the tests
 set -euo pipefail
 cd "$(dirname "$0")"
-export PORT=${PORT:-8080} MONO_IOMAP=all
+export PORT=${PORT:-8080} MONO_IOMAP=all PGOPTIONS=--client-min-messages=warning
 site=$PWD/002_SilverlightRIAEntityWeb
 run=/tmp/scheduler-site
 
+wait_for() {
+    for _ in $(seq 120); do "$@" && return; sleep 1; done
+    "$@"
+}
+
 database() {
-    pg_ctlcluster $(pg_lsclusters -h | awk 'NR==1 {print $1, $2}') start 2>/dev/null || true
-    until pg_isready -q -h 127.0.0.1; do sleep 1; done
+    pg_ctlcluster $(pg_lsclusters -h | awk 'NR==1 {print $1, $2}') start > /dev/null 2>&1 || true
+    wait_for pg_isready -q -h 127.0.0.1
     su postgres -c "psql -qtAc \"SELECT 1 FROM pg_roles WHERE rolname = 'scheduler'\"" | grep -q 1 ||
         su postgres -c "psql -qc \"CREATE ROLE scheduler LOGIN PASSWORD 'scheduler'\""
     su postgres -c "psql -qtAc \"SELECT 1 FROM pg_database WHERE datname = 'schedule'\"" | grep -q 1 ||
@@ -43,7 +48,7 @@ http {
 CONF
     nohup fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:9000 > $run/mono.log 2>&1 &
     nginx -c $run/nginx.conf
-    until curl -sf -o /dev/null "http://127.0.0.1:$PORT/Default.aspx"; do sleep 1; done
+    wait_for curl -sf -o /dev/null "http://127.0.0.1:$PORT/Default.aspx" || { cat $run/*.log; exit 1; }
     echo "site: http://127.0.0.1:$PORT/Default.aspx"
 }
 
