@@ -51,7 +51,7 @@ namespace System.Windows.Ria.Data
 
         protected void RaiseDataMemberChanging(string propertyName)
         {
-            if (State == EntityState.Unmodified && Original == null)
+            if (State == EntityState.Unmodified)
             {
                 Original = (Entity)MemberwiseClone();
             }
