@@ -52,13 +52,19 @@ CONF
     echo "site: http://127.0.0.1:$PORT/Default.aspx"
 }
 
+up() {
+    dotnet build -nologo -v q tests
+    database
+    start_site
+}
+
 case "${1:-}" in
-    site) dotnet build -nologo -v q tests; database; start_site ;;
+    site) up ;;
     client) exec mono stubs/Silverlight/bin/Silverlight.exe "${2:-http://127.0.0.1:$PORT/ClientBin/Silverlight_RIA_Entity.xap}" ;;
     test)
         # Client and site in a zone away from UTC, so that a time written back in the wrong zone shows.
         export TZ=${TZ:-Europe/Berlin}
-        dotnet build -nologo -v q tests; database; start_site
+        up
         dotnet test --no-build tests ;;
     *) sed -n '2,4p' "$0"; exit 2 ;;
 esac

@@ -191,7 +191,8 @@ namespace System.Windows.Ria.Data
             new Uri(serviceUri.IsAbsoluteUri ? serviceUri : new Uri(new Uri(Application.Current.Host.Source, "../"), serviceUri), operation);
 
         internal override IEnumerable<Entity> Query(EntityQuery query) =>
-            (Entity[])Read(query.EntityType.MakeArrayType(), Send(c => c.DownloadData(Address(query.QueryName))), null);
+            (Entity[])new DataContractSerializer(query.EntityType.MakeArrayType())
+                .ReadObject(new MemoryStream(Send(c => c.DownloadData(Address(query.QueryName)))));
 
         internal override void Submit(List<ChangeSetEntry> changeSet, IEnumerable<Type> entityTypes)
         {
@@ -199,9 +200,6 @@ namespace System.Windows.Ria.Data
             new DataContractSerializer(changeSet.GetType(), entityTypes).WriteObject(body, changeSet);
             Send(c => c.UploadData(Address("SubmitChanges"), body.ToArray()));
         }
-
-        static object Read(Type type, byte[] data, IEnumerable<Type> knownTypes) =>
-            new DataContractSerializer(type, knownTypes).ReadObject(new MemoryStream(data));
 
         /// <summary>An error status from the site becomes an exception carrying the site's message.</summary>
         static byte[] Send(Func<WebClient, byte[]> request)
