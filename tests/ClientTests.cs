@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -35,8 +37,8 @@ namespace Scheduler.Tests
         [Fact]
         public void LoadShowsStoredAppointmentsWithRulesAndExceptions()
         {
-            var exceptions = $"{new DateTime(2026, 12, 18, 9, 0, 0)}|{new DateTime(2026, 12, 20, 9, 0, 0)}`{new DateTime(2026, 12, 20, 11, 0, 0)}`"
-                + $"{new DateTime(2026, 12, 20, 12, 0, 0)}`Moved`Body`False`Room`Url`{Guid.NewGuid()}`1`|";
+            var exceptions = "12/18/2026 09:00:00|12/20/2026 09:00:00`12/20/2026 11:00:00`"
+                + $"12/20/2026 12:00:00`Moved`Body`False`Room`Url`{Guid.NewGuid()}`1`|";
             Site.Store((Guid.NewGuid(), "Plain", Start, null, null), (Guid.NewGuid(), "Daily", Start.AddDays(1), "FREQ=DAILY;COUNT=5", null),
                 (Guid.NewGuid(), "Series", Start.AddDays(2), "FREQ=WEEKLY;BYDAY=MO,WE", exceptions),
                 (Guid.NewGuid(), "Unreadable", Start.AddDays(3), "FREQ=HOURLY", exceptions));
@@ -65,7 +67,7 @@ namespace Scheduler.Tests
             Assert.Contains("1. 2026-12-14 09:00 - 2026-12-14 10:00 Meeting\n", Site.Client());
         }
 
-        /// <summary>Also: a series edited into a plain appointment loses its stored pattern.</summary>
+        /// <summary>Also: a series edited into a plain appointment loses its stored pattern; a refused edit is not alerted as saved.</summary>
         [Fact]
         public void EditStoresFieldsAndPattern()
         {
@@ -76,6 +78,14 @@ namespace Scheduler.Tests
             Assert.Contains("Alert: Updated!", output);
             Assert.Equal(new object[] { "Review", Site.Stored("2026-12-15 13:00"), Site.Stored("2026-12-15 14:30"), 0, null, null }, Site.Rows().Single());
             Assert.Contains("1. 2026-12-15 13:00 - 2026-12-15 14:30 Review\n", Site.Client());
+
+            // Another user removes the row meanwhile: the site refuses the edit, and the alert says so.
+            Site.Store();
+            var refused = new StringWriter();
+            Console.SetOut(refused);
+            Launcher.Input("edit|1|2026-12-15 15:00|2026-12-15 16:00|Late|");
+            Assert.DoesNotContain("Updated!", refused.ToString());
+            Assert.Contains("Alert: ", refused.ToString());
         }
 
         /// <summary>A moved and a deleted occurrence are both stored, and both come back after a reload.</summary>
@@ -110,21 +120,26 @@ namespace Scheduler.Tests
             var helper = new RecurrenceExceptionHelper();
             var replacement = new Appointment
             {
-                Start = new DateTime(2026, 12, 16, 11, 0, 0), End = new DateTime(2026, 12, 16, 12, 30, 0), Subject = "Moved", Body = "Body",
-                IsAllDayEvent = true, Location = "Room", Url = "http://127.0.0.1/"
+                Start = new DateTime(2026, 12, 16, 11, 0, 0), End = new DateTime(2026, 12, 16, 12, 30, 0), Subject = "Moved | `here`", Body = "Body",
+                IsAllDayEvent = true, Location = "Room", Url = "http://127.0.0.1/a%7Cb"
             };
 
+            // Written under one culture, read under another.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             var text = helper.MakeExceptionsString(new List<ExceptionOccurrence>
             {
                 new ExceptionOccurrence { ExceptionDate = new DateTime(2026, 12, 15, 9, 0, 0) },
                 new ExceptionOccurrence { ExceptionDate = new DateTime(2026, 12, 16, 9, 0, 0), Appointment = replacement }
             });
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
             var back = helper.RecreateExceptions(text);
+            CultureInfo.CurrentCulture = culture;
 
             Assert.Equal(new[] { new DateTime(2026, 12, 15, 9, 0, 0), new DateTime(2026, 12, 16, 9, 0, 0) }, back.Select(x => x.ExceptionDate));
             Assert.Null(back[0].Appointment);
             var a = back[1].Appointment;
-            Assert.Equal(new object[] { replacement.Start, replacement.End, "Moved", "Body", true, "Room", "http://127.0.0.1/", replacement.UniqueId },
+            Assert.Equal(new object[] { replacement.Start, replacement.End, "Moved | `here`", "Body", true, "Room", "http://127.0.0.1/a%7Cb", replacement.UniqueId },
                 new object[] { a.Start, a.End, a.Subject, a.Body, a.IsAllDayEvent, a.Location, a.Url, a.UniqueId });
             Assert.Empty(helper.RecreateExceptions(""));
         }

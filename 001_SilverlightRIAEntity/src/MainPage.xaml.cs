@@ -48,7 +48,8 @@ namespace Silverlight_RIA_Entity
             RecurrencePattern myPattern;
             List<ExceptionOccurrence> exceptions;
 
-            // Populate a client side collection
+            // Populate a client side collection, anew on each load
+            myApps.Clear();
             foreach (Entity en in entities)
             {
                 anApp = (SqlAppointments)en;
@@ -90,8 +91,6 @@ namespace Silverlight_RIA_Entity
                     myApp.RecurrenceRule = null;
                 }
 
-                // Each load appends to the collection without clearing it, so loading again adds
-                // duplicates.
                 myApps.Add(myApp);
 
             }
@@ -131,11 +130,10 @@ namespace Silverlight_RIA_Entity
             SchedulerContext sc = this.DDS.DomainContext as SchedulerContext;
             sc.SqlAppointments.Add(newApp);
 
-            // The callback runs whether or not the submit succeeded, because it does not check the
-            // result.
+            // The callback runs whether or not the submit succeeded; a failed one alerts the site's error.
             sc.SubmitChanges(SaveOp =>
                 {
-                    RadWindow.Alert("Added!");
+                    RadWindow.Alert(SaveOp.Error == null ? "Added!" : SaveOp.Error.Message);
                 }, null);
         }
 
@@ -152,7 +150,7 @@ namespace Silverlight_RIA_Entity
             // delete the appointment in the database
             sc.SubmitChanges(DeleteOp =>
             {
-                RadWindow.Alert("Removed!");
+                RadWindow.Alert(DeleteOp.Error == null ? "Removed!" : DeleteOp.Error.Message);
             }, anApp);
         }
 
@@ -205,7 +203,7 @@ namespace Silverlight_RIA_Entity
                 masterApp.IsAllDayEvent = masterAppt.IsAllDayEvent;
                 masterApp.Url = masterAppt.Url;
 
-                if (editedAppt.RecurrenceRule != null)
+                if (masterAppt.RecurrenceRule != null)
                 {
                     masterApp.RecurrencePattern = RecurrencePatternHelper.RecurrencePatternToString(masterAppt.RecurrenceRule.Pattern);
                 }
@@ -228,7 +226,7 @@ namespace Silverlight_RIA_Entity
 
             sc.SubmitChanges(UpdateOp =>
             {
-                RadWindow.Alert("Updated!");
+                RadWindow.Alert(UpdateOp.Error == null ? "Updated!" : UpdateOp.Error.Message);
             }, null);
         }
     }

@@ -10,6 +10,7 @@ using Telerik.Windows.Controls.Scheduler;
 using System.Windows.Ria;
 using System.Windows.Ria.Data;
 using System.Text;
+using System.Globalization;
 
 namespace Silverlight_RIA_Entity
 {
@@ -95,7 +96,8 @@ namespace Silverlight_RIA_Entity
 {
     /// <summary>
     /// Converts recurrence exceptions to and from one flat string: records are separated by '|' and
-    /// fields within a record by '`'.
+    /// fields within a record by '`'. Dates are written in the invariant culture, and '%', '`' and '|'
+    /// in a text field as %25, %60 and %7C.
     /// </summary>
     public class RecurrenceExceptionHelper
     {
@@ -132,7 +134,7 @@ namespace Silverlight_RIA_Entity
                 {
                     // if there's only 1 exception piece, it's a deleted occurrance
                     // convert the single piece into a Date/Time struct for exception
-                    DateTime exceptionDate = Convert.ToDateTime(exPieces[0]);
+                    DateTime exceptionDate = Convert.ToDateTime(exPieces[0], CultureInfo.InvariantCulture);
 
                     // add a new ExceptionOccurrence to the collection
                     exceptions.Add(new ExceptionOccurrence() { ExceptionDate = exceptionDate });
@@ -140,21 +142,17 @@ namespace Silverlight_RIA_Entity
                 else
                 {
                     // convert the first piece into a Date/Time struct
-                    DateTime exceptionDate = Convert.ToDateTime(exPieces[0]);
+                    DateTime exceptionDate = Convert.ToDateTime(exPieces[0], CultureInfo.InvariantCulture);
 
                     // if there are two pieces, it's a replaced occurrance; create a new appt with exception pieces
                     Appointment anAppointment = new Appointment();
-                    // Dates are parsed with the current culture, so they must be read back under
-                    // the same culture that formatted them with ToString.
-                    anAppointment.Start = Convert.ToDateTime(exPieces[1]);
-                    anAppointment.End = Convert.ToDateTime(exPieces[2]);
-                    // Fields are split on '`' with no escaping, so a subject, body, location or
-                    // url containing '`' or '|' shifts every later field when read back.
-                    anAppointment.Subject = exPieces[3];
-                    anAppointment.Body = exPieces[4];
+                    anAppointment.Start = Convert.ToDateTime(exPieces[1], CultureInfo.InvariantCulture);
+                    anAppointment.End = Convert.ToDateTime(exPieces[2], CultureInfo.InvariantCulture);
+                    anAppointment.Subject = Unescape(exPieces[3]);
+                    anAppointment.Body = Unescape(exPieces[4]);
                     anAppointment.IsAllDayEvent = Convert.ToBoolean(exPieces[5]);
-                    anAppointment.Location = exPieces[6];
-                    anAppointment.Url = exPieces[7];
+                    anAppointment.Location = Unescape(exPieces[6]);
+                    anAppointment.Url = Unescape(exPieces[7]);
                     // The tenth field written by MakeExceptionsString, the appointment type, is
                     // never read.
                     anAppointment.UniqueId = exPieces[8];
@@ -185,21 +183,21 @@ namespace Silverlight_RIA_Entity
                 if (exAppt == null)
                 {
                     // Deleted occurrence: date followed by the record separator, for example
-                    // "3/4/2009 9:00:00 AM|".
-                    exceptionsString.Append(ex.ExceptionDate.ToString() + "|");
+                    // "03/04/2009 09:00:00|".
+                    exceptionsString.Append(ex.ExceptionDate.ToString(CultureInfo.InvariantCulture) + "|");
                     continue;
                 }
 
                 // Replaced occurrence: ten fields, each followed by '`', then '|'. The order must
                 // match the indexes used in RecreateExceptions.
-                exceptionsString.Append(ex.ExceptionDate.ToString() + "`");
-                exceptionsString.Append(exAppt.Start.ToString() + "`");
-                exceptionsString.Append(exAppt.End.ToString() + "`");
-                exceptionsString.Append(exAppt.Subject + "`");
-                exceptionsString.Append(exAppt.Body + "`");
+                exceptionsString.Append(ex.ExceptionDate.ToString(CultureInfo.InvariantCulture) + "`");
+                exceptionsString.Append(exAppt.Start.ToString(CultureInfo.InvariantCulture) + "`");
+                exceptionsString.Append(exAppt.End.ToString(CultureInfo.InvariantCulture) + "`");
+                exceptionsString.Append(Escape(exAppt.Subject) + "`");
+                exceptionsString.Append(Escape(exAppt.Body) + "`");
                 exceptionsString.Append(exAppt.IsAllDayEvent.ToString() + "`");
-                exceptionsString.Append(exAppt.Location + "`");
-                exceptionsString.Append(exAppt.Url + "`");
+                exceptionsString.Append(Escape(exAppt.Location) + "`");
+                exceptionsString.Append(Escape(exAppt.Url) + "`");
                 exceptionsString.Append(exAppt.UniqueId + "`");
                 // The type is written as a number; AppointmentType.Exception gives "1".
                 exceptionsString.Append(((int)AppointmentType.Exception).ToString() + "`");
@@ -211,6 +209,17 @@ namespace Silverlight_RIA_Entity
             // assigned.
             return exceptionsString.ToString();
 
+        }
+
+        private static string Escape(string field)
+        {
+            return field == null ? null : field.Replace("%", "%25").Replace("`", "%60").Replace("|", "%7C");
+        }
+
+        // Every '%' of an escaped field starts one of the three escapes, so they are undone in this order.
+        private static string Unescape(string field)
+        {
+            return field.Replace("%7C", "|").Replace("%60", "`").Replace("%25", "%");
         }
 
     }
