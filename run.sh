@@ -5,7 +5,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 export PORT=${PORT:-8080} MONO_IOMAP=all PGOPTIONS=--client-min-messages=warning
-site=$PWD/002_SilverlightRIAEntityWeb
+site=$PWD/Silverlight_RIA_Entity.Web
 run=/tmp/scheduler-site
 
 wait_for() {
