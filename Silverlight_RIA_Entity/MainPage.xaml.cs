@@ -37,12 +37,9 @@ namespace Silverlight_RIA_Entity
             InitializeComponent();
         }
 
-        // Fired by the Load Data button submit
+        // Fired when the DomainDataSource has loaded its query (AutoLoad)
         private void DDS_LoadedData(object sender, LoadedDataEventArgs e)
         {
-            // cache the entities that result from Load operation
-            IEnumerable<Entity> entities = e.Entities;
-
             SqlAppointments anApp;
             Appointment myApp;
             RecurrencePattern myPattern;
@@ -50,7 +47,7 @@ namespace Silverlight_RIA_Entity
 
             // Populate a client side collection, anew on each load
             myApps.Clear();
-            foreach (Entity en in entities)
+            foreach (Entity en in e.Entities)
             {
                 anApp = (SqlAppointments)en;
                 myApp = new Appointment();
@@ -66,8 +63,7 @@ namespace Silverlight_RIA_Entity
                 // The Guid is kept as text on the control appointment; the save handlers rebuild
                 // it with new Guid, which throws if the text is not a valid Guid.
                 myApp.UniqueId = anApp.UniqueId.ToString(); // store the GUID as a string
-                
-                myPattern = new RecurrencePattern();
+
                 // A pattern that is null or cannot be parsed makes the appointment non-recurring,
                 // and any stored exceptions are then ignored.
                 if (RecurrencePatternHelper.TryParseRecurrencePattern(anApp.RecurrencePattern, out myPattern))
